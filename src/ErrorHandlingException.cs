@@ -1,10 +1,12 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace TrackIt.Framework.ErrorHandling
 {
     /// <summary>
     /// Thrown by ErrorManager when it is asked for a message without an error code.
     /// </summary>
+    [Serializable]
     public class ErrorHandlingException : BaseException
 	{
 		public ErrorHandlingException() : base()
@@ -20,6 +22,10 @@ namespace TrackIt.Framework.ErrorHandling
 		}
 
 		public ErrorHandlingException(Exception wrappedException) : base(wrappedException)
+		{
+		}
+
+		protected ErrorHandlingException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{
 		}
 	}

@@ -1,10 +1,12 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace TrackIt.Framework.ErrorHandling
 {
     /// <summary>
     /// Thrown by or for the error resource lookup; it adds nothing to BaseException.
     /// </summary>
+    [Serializable]
     public class ErrorResourceException : BaseException
 	{
 		public ErrorResourceException() : base()
@@ -20,6 +22,10 @@ namespace TrackIt.Framework.ErrorHandling
 		}
 
 		public ErrorResourceException(Exception wrappedException) : base(wrappedException)
+		{
+		}
+
+		protected ErrorResourceException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{
 		}
 	}

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Runtime.Serialization;
 using TrackIt.Framework.ErrorHandling;
 using Xunit;
 
@@ -69,6 +70,29 @@ namespace TrackIt.Framework.ErrorHandling.Tests
 
 			Assert.Equal(7, exception.GetParameter<int>(0));
 			Assert.Equal(0, exception.GetParameter<int>(1));
+		}
+		#endregion
+
+		#region Exceptions survive serialization
+		[Fact]
+		public void ExceptionSurvivesSerialization()
+		{
+			ErrorResourceException exception = ComponentFailure("Store");
+			DataContractSerializer serializer = new DataContractSerializer(typeof(ErrorResourceException),
+				new Type[] { typeof(ErrorCode), typeof(ErrorMessage), typeof(object[]), typeof(IOException) });
+			MemoryStream stream = new MemoryStream();
+
+			serializer.WriteObject(stream, exception);
+			stream.Position = 0;
+			ErrorResourceException copy = (ErrorResourceException) serializer.ReadObject(stream);
+
+			Assert.Equal(exception.ErrorCode, copy.ErrorCode);
+			Assert.Equal(exception.Message, copy.Message);
+			Assert.Equal(exception.Description, copy.Description);
+			Assert.Equal(exception.DeviceName, copy.DeviceName);
+			Assert.Equal(exception.TimeStamp, copy.TimeStamp);
+			Assert.Equal("Store", copy.GetParameter<string>(0));
+			Assert.Equal("disk full", copy.InnerException.Message);
 		}
 		#endregion
 	}
