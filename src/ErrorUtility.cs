@@ -61,7 +61,7 @@ namespace TrackIt.Framework.ErrorHandling
 		/// </summary>
 		private static string[] StackTraceSplitSeparator = new string[] { " at " };
 		
-		private static string[] CallerStackTraceSplitSeparator = new string[] {"\r\n"};
+		private static string[] CallerStackTraceSplitSeparator = new string[] {Environment.NewLine};
 		
 		private const string LimittedStackTraceEnder = "  Continued...";
 

@@ -52,6 +52,19 @@ namespace TrackIt.Framework.ErrorHandling.Tests
 		}
 		#endregion
 
+		#region Caller stack trace
+		[Fact]
+		public void CallerStackTraceIsLimited()
+		{
+			string[] lines = ErrorUtility.GetCallerStackTrace(2).Split(Environment.NewLine);
+
+			Assert.InRange(lines.Length, 2, 3);
+			Assert.All(lines[..^1], line => Assert.StartsWith("  at ", line));
+			Assert.Equal("  Continued...", lines[^1]);
+			Assert.NotEmpty(ErrorUtility.GetCallerStackTrace());
+		}
+		#endregion
+
 		#region Argument checks
 		[Fact]
 		public void ArgumentChecksThrowWithTheCodeTexts()
