@@ -97,12 +97,19 @@ namespace TrackIt.Framework.ErrorHandling
 
 			if(ErrorUtility.IsNotEmptyOrNullString(summary))
 			{
-				// The summary is formatted with the parameters after the indent is added, so
-				// braces in an exception message can make Format throw.
+				// The summary is formatted with the parameters after the indent is added; an
+				// exception message whose braces are no format items is kept as it is.
 				summary = "  -- " + summary;
 				if(parameters != null && parameters.Length > 0)
 				{
-					summary = ErrorUtility.Format(summary, parameters);
+					try
+					{
+						summary = ErrorUtility.Format(summary, parameters);
+					}
+					catch (FormatException)
+					{
+						
+					}
 				}
 			}
 			else

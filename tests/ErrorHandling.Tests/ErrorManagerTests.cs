@@ -35,6 +35,7 @@ namespace TrackIt.Framework.ErrorHandling.Tests
 
 			Assert.Equal("Could not initialize Component: Store", message.Summary);
 			Assert.Equal("  -- disk full", message.Description);
+			Assert.Equal("  -- bad {x}", ErrorManager.GetMessage(new IOException("bad {x}"), ErrorCode.ComponentInitializationError, "Store").Description);
 
 			Assert.Equal("Null value specified for parameter: name" + Environment.NewLine + "  -- name", ErrorCode.NullObjectParameter.ToString("name"));
 			Assert.Equal("Unknown error" + Environment.NewLine + "  -- lost", ErrorCode.UnknownError.ToString(new Exception("lost")));
