@@ -235,7 +235,7 @@ namespace TrackIt.Framework.ErrorHandling
 			url.Append(BuildParameter(FacilityParam, facility));
 			if (!string.IsNullOrEmpty(exceptionType))
 			{
-				url.Append(BuildParameter(ExceptionTypeParam, exceptionType));
+				url.Append(BuildParameter(ExceptionTypeParam, HttpUtility.UrlEncode(exceptionType)));
 				url.Append(BuildParameter(ExceptionMessageParam, HttpUtility.UrlEncode(message)));
 				if (!string.IsNullOrEmpty(stackTrace))
 				{

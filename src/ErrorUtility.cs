@@ -349,19 +349,19 @@ namespace TrackIt.Framework.ErrorHandling
 				return callerStackTrace;
 			}
 
-			// The count is maxLineCount + 2 so the last part holds the remainder while index 0,
-			// the text before the first separator, is dropped. Example: max 2 keeps parts 1 and 2.
+			// The count is maxLineCount + 1 so the last part holds the remainder, and index 0 is
+			// the first frame. Example: max 2 keeps parts 0 and 1.
 			string[] partialStackTraces = callerStackTrace.Split( CallerStackTraceSplitSeparator, 
-				maxLineCount + 2 ,
+				maxLineCount + 1 ,
 				StringSplitOptions.RemoveEmptyEntries );
 
 			StringBuilder resultStackTrace = new StringBuilder();
 
-			for( int lineIndex = 1; lineIndex < partialStackTraces.Length; lineIndex++ )
+			for( int lineIndex = 0; lineIndex < partialStackTraces.Length; lineIndex++ )
 			{
 				resultStackTrace.Append( AtString ).Append( partialStackTraces[lineIndex] ).Append( Environment.NewLine );
 				
-				if( maxLineCount <= lineIndex )
+				if( maxLineCount <= lineIndex + 1 )
 				{
 					break;
 				}
@@ -458,13 +458,12 @@ namespace TrackIt.Framework.ErrorHandling
 			{
 				string symbol = match.Groups[1].Value;
 				
-				// Throws KeyNotFoundException for a symbol with no entry. "$" in a value is read
-				// as a substitution token by Regex.Replace.
+				// Throws KeyNotFoundException for a symbol with no entry.
 				string symbolValue = symbolDictionary[symbol];
 				
 				string symbolRegex = SymbolStartPattern + symbol + SymbolEndPattern;
 				
-				text = Regex.Replace(text, symbolRegex, symbolValue);
+				text = Regex.Replace(text, symbolRegex, symbolValue.Replace("$", "$$"));
 			}
 			return text;
 		}		
@@ -485,7 +484,7 @@ namespace TrackIt.Framework.ErrorHandling
 		{
 			if( IsEmptyOrNullString(content) )
 			{
-				throw new ArgumentNullException(ErrorManager.GetMessage(ErrorCode.EmptyStringParameter, name).ToString());
+				throw new ArgumentNullException(name, ErrorManager.GetMessage(ErrorCode.EmptyStringParameter, name).ToString());
 			}
 		}
 		#endregion
