@@ -156,7 +156,7 @@ namespace TrackIt.Framework.ErrorHandling
 					// exception, so it is not repeated.
 					if( ErrorId != BaseException.ErrorCode.Code)
 					{
-						result += Environment.NewLine + "  -- " + ErrorMessage.Summary;
+						result += ErrorUtility.NewErrorMessageIndent + ErrorMessage.Summary;
 					}
 	
 					result += BaseException.StackTraceReport;

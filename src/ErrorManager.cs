@@ -99,7 +99,7 @@ namespace TrackIt.Framework.ErrorHandling
 			{
 				// The summary is formatted with the parameters after the indent is added; an
 				// exception message whose braces are no format items is kept as it is.
-				summary = "  -- " + summary;
+				summary = ErrorUtility.ErrorMessageIndent + summary;
 				if(parameters != null && parameters.Length > 0)
 				{
 					try
@@ -117,7 +117,7 @@ namespace TrackIt.Framework.ErrorHandling
 				StringBuilder sb = new StringBuilder();
 				if (parameters != null && parameters.Length > 0)
 				{
-					sb.Append("  -- ");
+					sb.Append(ErrorUtility.ErrorMessageIndent);
 					for( int i = 0; i < parameters.Length; i++ )
 					{
 						sb.Append(parameters[i]);
