@@ -55,7 +55,7 @@ namespace TrackIt.Framework.ErrorHandling
 				throw new ErrorHandlingException( ErrorCode.NoErrorCode, parameters );
 			}
 			
-			string resourceString = null;
+			string description = null;
 
 			var summary = string.Empty;
 			
@@ -66,14 +66,12 @@ namespace TrackIt.Framework.ErrorHandling
 			{
 				// Lookup failures are swallowed, so a missing resource falls back to the not-found
 				// message.
-				resourceString = GetResourceStringMethod(key);
+				description = GetResourceStringMethod(key);
 			}
 			catch (Exception)
 			{
 				
 			}
-			
-			var description = resourceString;
 			
 			// Some providers return the key itself when no value exists; that case is treated as
 			// not found.

@@ -236,7 +236,7 @@ namespace TrackIt.Framework.ErrorHandling
 						.Append( "  [" )
 						.Append( baseException.GetType() )
 						.Append( "]" )
-						.Append( Environment.NewLine );;
+						.Append( Environment.NewLine );
 				}
 				
 				baseException = baseException.InnerException;
